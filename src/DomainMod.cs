@@ -6,6 +6,8 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
+[assembly: MelonInfo(typeof(DomainExpansion.DomainMod), "Domain Expansion", "1.0.0", "Program")]
+
 namespace DomainExpansion
 {
     /// <summary>
