@@ -152,7 +152,7 @@ namespace UnityEngine
     {
         public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
 
-        private static IEnumerable<T> All<T>() => GameObject.Scene.SelectMany(g => g.components).OfType<T>().ToList();
+        private static IEnumerable<T> All<T>() => GameObject.Scene.SelectMany(g => g.components).OfType<T>();
 
         public static Collider[] OverlapSphere(Vector3 center, float radius) =>
             All<Collider>().Where(c => (c.transform.position - center).magnitude <= radius).ToArray();
