@@ -45,7 +45,7 @@ public static class Game
     {
         string[] w = line.Split(' ');
         float seconds = 0f;
-        if (w[0] == "load" && w.Length > 1) LoadScene(w[1]);
+        if (w[0] == "load" && w.Length > 1) LoadScene(line[5..].Trim());
         else if (w[0] == "spawn" && (w.Length == 4 || w.Length == 5 && w[4] == "kinematic")
             && float.TryParse(w[1], out float x) && float.TryParse(w[2], out float y) && float.TryParse(w[3], out float z))
             Spawn(new Vector3(x, y, z), w.Length == 5);
