@@ -183,11 +183,11 @@ namespace DomainExpansion
             switch (type)
             {
                 case DomainType.UnlimitedVoid:
-                    // Near-total hold: damp all motion and cancel gravity
-                    // every tick.
+                    // Near-total hold: damp all motion and lift by half a tick of
+                    // gravity, so each tick's fall ends about where it began.
                     rb.velocity *= 0.05f;
                     rb.angularVelocity *= 0.05f;
-                    rb.AddForce(-Physics.gravity, ForceMode.Acceleration);
+                    rb.AddForce(-Physics.gravity * (TickRate / 2f), ForceMode.VelocityChange);
                     break;
 
                 case DomainType.MalevolentShrine:
