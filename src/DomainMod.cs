@@ -97,15 +97,15 @@ namespace DomainExpansion
             // OverlapSphere radius of 15.
             dome.transform.localScale = Vector3.one * Radius * 2f;
             MeshFilter mf = dome.GetComponent<MeshFilter>();
-            Mesh quad = UnityEngine.Object.Instantiate(mf.sharedMesh);
+            Mesh mesh = UnityEngine.Object.Instantiate(mf.sharedMesh);
             // Swapping two indices of each triangle reverses its winding, so the faces point
             // inward and back-face culling no longer hides the sphere from inside. The mesh is a
             // copy, so the shared built-in sphere mesh is left unchanged.
-            var tris = quad.triangles;
+            var tris = mesh.triangles;
             for (int i = 0; i < tris.Length; i += 3)
             { int t = tris[i]; tris[i] = tris[i + 1]; tris[i + 1] = t; }
-            quad.triangles = tris;
-            mf.mesh = quad;
+            mesh.triangles = tris;
+            mf.mesh = mesh;
 
             MeshRenderer mr = dome.GetComponent<MeshRenderer>();
             // Unlit shader so it reads as darkness, not a lit object.
