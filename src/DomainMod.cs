@@ -217,7 +217,7 @@ namespace DomainExpansion
                         // about (0.45, 0.89) outward/up, times 12 m/s. A body exactly at the
                         // center has a zero outward part and goes straight up.
                         Vector3 blast = (-(toCenter.normalized) + Vector3.up * 2f).normalized;
-                        rb.AddForce(blast * Duration, ForceMode.VelocityChange);
+                        rb.AddForce(blast * 12f, ForceMode.VelocityChange);
                     }
                     break;
             }
