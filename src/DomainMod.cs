@@ -145,8 +145,7 @@ namespace DomainExpansion
                 if (Time.time >= nextTick)
                 {
                     nextTick = Time.time + TickRate;
-                    List<Rigidbody> bodies = BodiesInside(center);
-                    foreach (Rigidbody rb in bodies) Apply(type, rb, center);
+                    foreach (Rigidbody rb in BodiesInside(center)) Apply(type, rb, center);
 
                     if (type == DomainType.IronMountain && domeLight != null)
                         domeLight.intensity = UnityEngine.Random.Range(2f, 5f); // eruption pulses
@@ -216,7 +215,7 @@ namespace DomainExpansion
                         // Outward plus twice up, normalized: a body level with the center gets
                         // about (0.45, 0.89) outward/up, times 12 m/s. A body exactly at the
                         // center has a zero outward part and goes straight up.
-                        Vector3 blast = (-(toCenter.normalized) + Vector3.up * 2f).normalized;
+                        Vector3 blast = (-toCenter.normalized + Vector3.up * 2f).normalized;
                         rb.AddForce(blast * 12f, ForceMode.VelocityChange);
                     }
                     break;
